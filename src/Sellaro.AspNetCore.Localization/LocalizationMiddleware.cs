@@ -60,15 +60,15 @@ namespace Sellaro.AspNetCore.Localization
         {
             _logger.LogDebug("invoke");
 
-            var loggersFactory = _stringLocalizerFactory as StringLocalizerFactory;
+            var stringLocalizerFactory = _stringLocalizerFactory as StringLocalizerFactory;
 
-            if (loggersFactory != null) // reload localize store if reloading key does not exist 
+            if (stringLocalizerFactory != null) // reload localize store if reloading key does not exist 
             {
                 _logger.LogDebug("detect cache existing...");             
                 if(_distributedCache.Get<string>("DebugLocalizationMiddleware_cache") == null) // reload localizer
                 {                    
                     _logger.LogDebug("stringLocalizerFactory reloading...");             
-                    loggersFactory.Reload();                    
+                    stringLocalizerFactory.Reload();                    
                     _logger.LogDebug("stringLocalizerFactory reloaded...");
                     _distributedCache.Set("DebugLocalizationMiddleware_cache", DateTime.Now.ToString(), TimeSpan.FromMinutes(1));
                     _logger.LogDebug("updated cache");
