@@ -24,10 +24,10 @@ namespace Sellaro.AspNetCore.Localization
         /// <summary>
         /// constructor
         /// </summary>
-        /// <param name="next">request delegate delegate</param>
+        /// <param name="next">request delegate</param>
         /// <param name="options">options</param>
         /// <param name="logger">logger</param>
-        /// <param name="stringLocalizerFactory">string localizer factory factory</param>
+        /// <param name="stringLocalizerFactory">string localizer factory</param>
         /// <param name="distributedCache">distributed cache</param>
         public LocalizationMiddleware(
             RequestDelegate next, 
